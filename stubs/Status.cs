@@ -26,6 +26,9 @@ namespace Microsoft.WindowsMobile.Status
     /// </summary>
     public class ChangeEventArgs : EventArgs
     {
+        /// <summary>
+        /// Carries the property's new value
+        /// </summary>
         public ChangeEventArgs(object newValue)
         {
             this.NewValue = newValue;
@@ -45,6 +48,9 @@ namespace Microsoft.WindowsMobile.Status
         private static readonly Dictionary<SystemProperty, object> values = new Dictionary<SystemProperty, object>();
         private static event Action<SystemProperty, object> stored;
 
+        /// <summary>
+        /// Watches the given property until disposed
+        /// </summary>
         public SystemState(SystemProperty property)
         {
             this.Property = property;
