@@ -146,7 +146,6 @@ namespace SystemState
         /// <returns>Returns the value as a string, or Invalid, if the property requested isn't supported</returns>
         public string GetState(string systemproperty)
         {
-            object obj2;
             // Only public static properties of the platform SystemState class match, ignoring
             // case, so any property name can be read regardless of which property this instance
             // watches.
@@ -155,8 +154,7 @@ namespace SystemState
             {
                 // The instance argument is ignored for static properties; a property that throws
                 // on read propagates to the caller.
-                obj2 = prop.GetValue(this.st, null);
-                return this.propertyhelper(obj2);
+                return this.propertyhelper(prop.GetValue(this.st, null));
             }
             else
             {
