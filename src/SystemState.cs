@@ -195,7 +195,7 @@ namespace SystemState
         {
             get
             {
-                return ((SystemProperty)this.st.Property).ToString();
+                return this.st.Property.ToString();
             }
         }
 
